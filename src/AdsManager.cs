@@ -318,9 +318,10 @@ public class AdsManager : DGSingleton<AdsManager>
     private void AdMobBanner_OnAdFailedToLoad(object sender, AdFailedToLoadEventArgs args)
     {
         BannerView banner = (BannerView) sender;
-        // The failed banner is destroyed, but adMobBanner still points to it, so later Show or
-        // Hide calls go to a destroyed view.
+        // The failed banner is destroyed and forgotten, so ShowBanner reports the missing banner
+        // and ResetBanner can make a new one.
         if (banner != null) banner.Destroy();
+        if (banner == adMobBanner) adMobBanner = null;
 
         Debug.LogError("Admob Banner Load Failed :: " + args.Message);
     }

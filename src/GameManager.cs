@@ -154,7 +154,7 @@ public class GameManager : MonoBehaviour
 
             if (GoogleAnalyticsV4.getInstance() != null)
             {
-                GoogleAnalyticsV4.getInstance().LogEvent(string.Format("Start_{0}", DGSingleton<GameData>.Instance.classicLevel.ToString()), string.Format("Stage_{0:D5}", DGSingleton<GameData>.Instance.stage), "O_O", 1);
+                GoogleAnalyticsV4.getInstance().LogEvent(string.Format("Start_{0}", DGSingleton<GameData>.Instance.gameMode.ToString()), string.Format("Stage_{0:D5}", DGSingleton<GameData>.Instance.classicLevel), "O_O", 1);
             }
         }
 
@@ -1494,11 +1494,9 @@ public class GameManager : MonoBehaviour
                     Block rocket = rockets[i];
                     if (rocket != null)
                     {
-                        // itemList and rockets hold the same blocks, but rockets is shuffled. The
-                        // beam target (itemList[i]) and the block turned into a rocket
-                        // (rockets[i]) can therefore differ.
-                        Block hitBlock = itemList[i];
-                        Vector3 targetPos = itemList[i].transform.localPosition;
+                        // The beam lands on the block that it turns into a rocket.
+                        Block hitBlock = rocket;
+                        Vector3 targetPos = rocket.transform.localPosition;
                         DOVirtual.DelayedCall(0.25f + 0.05f * i, () =>
                         {
                             GameObject objBeam = Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_TRAIL_BEAM, board);
@@ -1590,8 +1588,8 @@ public class GameManager : MonoBehaviour
                     Block rocket = rockets[i];
                     if (rocket != null)
                     {
-                        Block hitBlock = itemList[i];
-                        Vector3 targetPos = itemList[i].transform.localPosition;
+                        Block hitBlock = rocket;
+                        Vector3 targetPos = rocket.transform.localPosition;
                         DOVirtual.DelayedCall(0.25f + 0.05f * i, () =>
                         {
                             GameObject objBeam = Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_TRAIL_BEAM, board);
@@ -1737,13 +1735,13 @@ public class GameManager : MonoBehaviour
 
     public void OnClickItemRocketH()
     {
-        // DeselectAllItem always resets selectedItem to None first, so this early return can never
-        // trigger.
-        DeselectAllItem();
+        // Pressing the selected item again only deselects it.
         if (selectedItem == ItemType.RocketH)
         {
+            DeselectAllItem();
             return;
         }
+        DeselectAllItem();
 
         if (DGSingleton<GameData>.Instance.user.RocketHCount > 0)
         {
@@ -1758,11 +1756,12 @@ public class GameManager : MonoBehaviour
 
     public void OnClickItemRocketV()
     {
-        DeselectAllItem();
-        if (selectedItem == ItemType.RocketH)
+        if (selectedItem == ItemType.RocketV)
         {
+            DeselectAllItem();
             return;
         }
+        DeselectAllItem();
 
         if (DGSingleton<GameData>.Instance.user.RocketVCount > 0)
         {
@@ -1777,11 +1776,12 @@ public class GameManager : MonoBehaviour
 
     public void OnClickItemColorBomb()
     {
-        DeselectAllItem();
-        if (selectedItem == ItemType.RocketH)
+        if (selectedItem == ItemType.ColorBomb)
         {
+            DeselectAllItem();
             return;
         }
+        DeselectAllItem();
 
         if (DGSingleton<GameData>.Instance.user.ColorBombCount > 0)
         {
@@ -1796,11 +1796,12 @@ public class GameManager : MonoBehaviour
 
     public void OnClickItemBrush()
     {
-        DeselectAllItem();
-        if (selectedItem == ItemType.RocketH)
+        if (selectedItem == ItemType.Brush)
         {
+            DeselectAllItem();
             return;
         }
+        DeselectAllItem();
 
         if (DGSingleton<GameData>.Instance.user.BrushCount > 0)
         {

@@ -46,7 +46,7 @@ public class Indicator : DGSingleton<Indicator>
         }
     }
 
-    public void FadeScene(string sceneName, float delay)
+    public void FadeScene(string sceneName, float delay = 0)
     {
         StartCoroutine(_fadeScene(sceneName, delay));
     }

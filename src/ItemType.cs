@@ -1,0 +1,15 @@
+public enum ItemType
+{
+	None,
+	RocketH,
+	RocketV,
+	RocketC,
+	Bomb,
+	SuperBomb,
+	BombRocket,
+	ColorBomb,
+	ColorBombRocket,
+	ColorBombBomb,
+	ColorBombAll,
+	Brush
+}
