@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,23 @@ public abstract class GameTest : IDisposable
 	{
 		Host.LoadScene(Define.SCENE_SPLASH);
 		Host.Run(seconds);
+	}
+
+	/// <summary>Boots, then clicks the mode's play button on the main menu and waits for the board.</summary>
+	protected void Play(GameMode mode)
+	{
+		Boot();
+		Assert.True(Commands.Click("OnClickPlay" + mode));
+		Host.Run(3);
+	}
+
+	/// <summary>Recolours the full board (rows from 9 down to 0, a colour 1-5 a cell) and regroups it as a new board is grouped.</summary>
+	protected void Arrange(params string[] rows)
+	{
+		for (int row = 0; row < 10; row++)
+			for (int col = 0; col < 10; col++)
+				Commands.BlockAt(col, row).Build(rows[9 - row][col] - '1');
+		typeof(GameManager).GetMethod("SortBlocksAsColorGroup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(GameManager.Instance, null);
 	}
 
 	public void Dispose()

@@ -54,11 +54,11 @@ namespace DG.Tweening
 				if (!started) { started = true; Begin(); }
 				Apply(end ? 1 : Math.Max(0, (p - delay) / duration), end);
 			}
-			catch (Exception e) { alive = false; Debug.LogWarning("DOTween: " + e); return; }
+			catch (Exception e) { alive = false; Host.Report(e); return; }
 			if (!end) return;
 			alive = false;
 			try { onComplete?.Invoke(); }
-			catch (Exception e) { Debug.LogWarning("DOTween OnComplete: " + e); }
+			catch (Exception e) { Host.Report(e); }
 		}
 
 		protected virtual void Begin() { }
@@ -104,7 +104,7 @@ namespace DG.Tweening
 		readonly List<(Tween t, float at)> kids = new List<(Tween, float)>();
 		float last;
 
-		internal Sequence() : base(0) { ease = Ease.Linear; }
+		internal Sequence() : base(0) { }
 
 		Sequence Add(Tween t, float at)
 		{

@@ -290,6 +290,10 @@ namespace UnityEngine
 			PlayerPrefs.Reset();
 			RemoteSettings.Reset();
 			Application.Reset();
+			GoogleMobileAds.Api.AdRequest.failLoads = false;
+			GoogleMobileAds.Api.RewardBasedVideoAd.Instance.rewardOnShow = true;
+			Social.failSignIn = false;
+			Purchasing.UnityPurchasing.owned.Clear();
 		}
 
 		public static void LoadScene(string name)
@@ -365,11 +369,17 @@ namespace UnityEngine
 			}
 			catch (Exception e)
 			{
-				if (e is TargetInvocationException)
-					e = e.InnerException;
-				Exceptions.Add(e);
-				Console.Error.WriteLine(e);
+				Report(e);
 			}
+		}
+
+		/// <summary>Records an exception that a script threw; Unity logs it and goes on.</summary>
+		public static void Report(Exception e)
+		{
+			if (e is TargetInvocationException)
+				e = e.InnerException;
+			Exceptions.Add(e);
+			Console.Error.WriteLine(e);
 		}
 
 		internal static object Call(Behaviour b, string message, params object[] args)
