@@ -410,6 +410,7 @@ public class AdsManager : DGSingleton<AdsManager>
                 // Showing an interstitial resets the play counter, so ADS_PLAY_COUNT_LIMIT more
                 // plays are needed before the next one.
                 DGSingleton<GameData>.Instance.adPlayCount = 0;
+                lastAdsTime = DateTime.UtcNow;
 
                 if (interstitialCallback != null)
                     interstitialCallback(true);

@@ -78,8 +78,9 @@ namespace GoogleMobileAds.Api
 
 		// A loaded banner shows itself, as the SDK's does.
 		public void LoadAd(AdRequest request) { isShown = !isDestroyed && !AdRequest.failLoads; Load(); }
-		public void Show() => isShown = !isDestroyed;
-		public void Hide() => isShown = false;
+		public void Show() => isShown = Alive();
+		public void Hide() => isShown = !Alive();
+		bool Alive() => isDestroyed ? throw new InvalidOperationException("the banner was destroyed") : true;
 		public void Destroy() { isDestroyed = true; isShown = false; }
 	}
 
