@@ -86,9 +86,10 @@ public static class Commands
 		popups.Reverse();
 		if (popups.Count > 0)
 			sb.AppendLine("popups: " + string.Join(", ", popups.Select(p => p.GetType().Name)));
+		Block[] live = UnityEngine.Object.FindObjectsOfType<Block>().Where(b => b.isActive).ToArray();
 		if (GameManager.Instance != null)
 			for (int row = Define.BOARD_SIZE_Y - 1; row >= 0; row--)
-				sb.AppendLine("board " + row + ": " + string.Join(" ", Enumerable.Range(0, Define.BOARD_SIZE_X).Select(col => Cell(BlockAt(col, row)))));
+				sb.AppendLine("board " + row + ": " + string.Join(" ", Enumerable.Range(0, Define.BOARD_SIZE_X).Select(col => Cell(live.FirstOrDefault(b => b.indexX == col && b.indexY == row)))));
 		foreach (string url in Application.OpenedUrls)
 			sb.AppendLine("opened: " + url);
 		if (Application.QuitRequested)

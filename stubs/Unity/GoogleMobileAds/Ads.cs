@@ -18,6 +18,8 @@ namespace GoogleMobileAds.Api
 		/// Test setting: every LoadAd fails.
 		public static bool failLoads;
 
+		static AdRequest() { Host.Resetting += () => failLoads = false; }
+
 		public class Builder
 		{
 			public Builder AddTestDevice(string deviceId) => this;
@@ -93,7 +95,7 @@ namespace GoogleMobileAds.Api
 		public event EventHandler<Reward> OnAdRewarded;
 
 		// A reset world is a new app: the SDK forgets its listeners and its loaded video.
-		RewardBasedVideoAd() { Host.Resetting += () => { Clear(); OnAdRewarded = null; shownCount = 0; }; }
+		RewardBasedVideoAd() { Host.Resetting += () => { Clear(); OnAdRewarded = null; shownCount = 0; rewardOnShow = true; }; }
 
 		public void LoadAd(AdRequest request, string adUnitId) => Load();
 

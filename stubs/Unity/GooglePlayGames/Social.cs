@@ -19,6 +19,7 @@ namespace UnityEngine
 			Host.Resetting += () =>
 			{
 				localUser = new LocalUser();
+				failSignIn = false;
 				authenticateCount = leaderboardUICount = 0;
 				reportedScores.Clear();
 				reportedAchievements.Clear();

@@ -56,7 +56,7 @@ namespace UnityEngine.Purchasing
 		public static readonly HashSet<string> owned = new HashSet<string>();
 		public static readonly List<ProductDefinition> registered = new List<ProductDefinition>();
 
-		static UnityPurchasing() { Host.Resetting += registered.Clear; }
+		static UnityPurchasing() { Host.Resetting += () => { registered.Clear(); owned.Clear(); }; }
 
 		public static void MarkOwned(string id) => owned.Add(id);
 

@@ -91,12 +91,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault(); }
 
-		public T GetComponentInChildren<T>()
-		{
-			T own = GetComponent<T>();
-			return own != null ? own : transform.children.Select(c => c.gameObject.GetComponentInChildren<T>()).FirstOrDefault(c => c != null);
-		}
-
 		public void SetActive(bool value)
 		{
 			if (active == value)
@@ -121,8 +115,6 @@ namespace UnityEngine
 		public Transform transform { get { return gameObject.transform; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-
-		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 	}
 
 	public class Behaviour : Component
@@ -134,8 +126,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-
-		public void StopAllCoroutines() { Host.routines.RemoveAll(r => r.owner == this); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -148,8 +138,6 @@ namespace UnityEngine
 		public Transform parent { get { return _parent; } set { SetParent(value); } }
 
 		public Transform root { get { return _parent is null ? this : _parent.root; } }
-
-		public int childCount { get { return children.Count; } }
 
 		public Vector3 position
 		{
@@ -165,8 +153,6 @@ namespace UnityEngine
 			if (newParent is object)
 				newParent.children.Add(this);
 		}
-
-		public Transform GetChild(int index) { return children[index]; }
 
 		public Transform Find(string path)
 		{
@@ -290,10 +276,6 @@ namespace UnityEngine
 			PlayerPrefs.Reset();
 			RemoteSettings.Reset();
 			Application.Reset();
-			GoogleMobileAds.Api.AdRequest.failLoads = false;
-			GoogleMobileAds.Api.RewardBasedVideoAd.Instance.rewardOnShow = true;
-			Social.failSignIn = false;
-			Purchasing.UnityPurchasing.owned.Clear();
 		}
 
 		public static void LoadScene(string name)
@@ -455,26 +437,21 @@ namespace UnityEngine
 			if (obj.destroyed)
 				return;
 			GameObject g = obj as GameObject;
-			if (g == null)
+			if (g != null)
 			{
-				Component c = (Component)obj;
-				c.gameObject.components.Remove(c);
-				c.destroyed = true;
-				if (c is Behaviour && ((Behaviour)c).awoken)
-					Call((Behaviour)c, "OnDestroy");
-				return;
+				foreach (Transform child in g.transform.children.ToList())
+					DestroyNow(child.gameObject);
+				g.transform.SetParent(null);
+				objects.Remove(g);
+				foreach (Component c in g.components.ToList())
+					DestroyNow(c);
 			}
-			foreach (Transform child in g.transform.children.ToList())
-				DestroyNow(child.gameObject);
-			g.transform.SetParent(null);
-			g.destroyed = true;
-			objects.Remove(g);
-			foreach (Component c in g.components)
-			{
-				c.destroyed = true;
-				if (c is Behaviour && ((Behaviour)c).awoken)
-					Call((Behaviour)c, "OnDestroy");
-			}
+			else
+				((Component)obj).gameObject.components.Remove((Component)obj);
+			obj.destroyed = true;
+			Behaviour b = obj as Behaviour;
+			if (b != null && b.awoken)
+				Call(b, "OnDestroy");
 		}
 
 		/// <summary>Clones the hierarchy; every reference into the original then points at the clone's counterpart.</summary>

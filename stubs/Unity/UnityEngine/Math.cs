@@ -77,8 +77,6 @@ namespace UnityEngine
 		public static float Max(float a, float b) { return Math.Max(a, b); }
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Math.Clamp(t, 0f, 1f); }
-
-		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
 	}
 
 	public static class Random

@@ -57,11 +57,7 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { values[key] = value; }
 
-		public static string GetString(string key, string defaultValue = "") { return values.ContainsKey(key) ? values[key].ToString() : defaultValue; }
-
 		public static void SetString(string key, string value) { values[key] = value; }
-
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
 
 		public static void DeleteAll() { values.Clear(); }
 
