@@ -59,6 +59,7 @@ public class MainScene : MonoBehaviour {
 		// Chests are shown against a fixed maximum of 10. The fire effect stays visible only at 10
 		// or more.
 		txtChestCount.text = string.Format("{0}/10", DGSingleton<GameData>.Instance.user.ChestCount);
+		txtGemCount.text = DGSingleton<GameData>.Instance.user.GemCount.ToString("N0", Define.numFormat);
 		if(DGSingleton<GameData>.Instance.user.ChestCount < 10)
 			chestFire.SetActive (false);
 	}

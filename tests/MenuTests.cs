@@ -42,8 +42,11 @@ public class MenuTests : GameTest
 	[Fact]
 	public void TabsSlideTheirPanelsAndGiftOpensTheChest()
 	{
+		PlayerPrefs.SetInt("RESET_1", 1);
+		PlayerPrefs.SetInt("gemCount", 1234);
 		Boot();
 		MainScene main = MainScene.Instance;
+		Assert.Equal("1 234", main.txtGemCount.text);
 		RectTransform[] panels = { main.uiShop, main.uiClassic, main.uiStage, main.uiItem };
 		foreach (int tab in new[] { 3, 2, 1, 0 })
 		{
@@ -76,6 +79,36 @@ public class MenuTests : GameTest
 		Assert.InRange(int.Parse(main.txtGemCount.text), 4, 2 + award);
 		Host.Run(0.6f);
 		Assert.Equal((3 + award).ToString(), main.txtGemCount.text);
+	}
+
+	[Fact]
+	public void ChestFireStepsItsTextureOffsetAtTenChests()
+	{
+		PlayerPrefs.SetInt("RESET_1", 1);
+		PlayerPrefs.SetInt("chestCount", 10);
+		Boot();
+		Material material = MainScene.Instance.chestFire.GetComponent<OffsetLoop>().material;
+		float last = material.mainTextureOffset.y;
+		int steps = 0;
+		for (int i = 0; i < 48; i++)
+		{
+			Host.Frame();
+			if (material.mainTextureOffset.y == last)
+				continue;
+			Assert.Equal((last + 0.25f) % 1, material.mainTextureOffset.y);
+			last = material.mainTextureOffset.y;
+			steps++;
+		}
+		Assert.InRange(steps, 7, 9);
+	}
+
+	[Fact]
+	public void GiftTabAnimationEventPlaysItsClip()
+	{
+		Boot();
+		Commands.Click("OnClickTabGift");
+		Host.Run(0.1f);
+		Assert.Contains("CHEST", SFXManager.Instance.audioSource.Played);
 	}
 
 	[Fact]

@@ -62,6 +62,16 @@ public static class Commands
 		return t.gameObject.activeInHierarchy ? new[] { t.GetComponent<Button>() }.Where(b => b != null).Concat(t.Cast<Transform>().SelectMany(ButtonsUnder)) : new Button[0];
 	}
 
+	/// <summary>Scrolls the ScrollRect of that object name to its bottom, as a user's drag does.</summary>
+	public static bool Scroll(string name)
+	{
+		GameObject target = GameObject.Find(name);
+		ScrollRect scroll = target == null ? null : target.GetComponent<ScrollRect>();
+		if (scroll != null)
+			scroll.verticalNormalizedPosition = 0;
+		return scroll != null;
+	}
+
 	public static void Key(KeyCode key)
 	{
 		Input.ReleaseKey(key);
@@ -75,13 +85,17 @@ public static class Commands
 		return block.itemType == ItemType.None ? (block.colorIndex + 1).ToString() : "HVCBSXOAZWL".Substring((int)block.itemType - 1, 1);
 	}
 
-	/// <summary>The scene as text: its texts, the open popups (top first), the board (row 9 on top), URLs opened and a quit.</summary>
+	/// <summary>The scene as text: its texts, the main menu's panel in view, the open popups (top first), the board (row 9 on top), URLs opened and a quit.</summary>
 	public static string Screen()
 	{
 		StringBuilder sb = new StringBuilder("scene: " + Host.ActiveScene + "\n");
 		foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
 			if (text.text != "" && text.name != "Text - Level" && text.GetComponentInParentBlock() == null)
 				sb.AppendLine(text.name + ": " + text.text);
+		if (MainScene.Instance != null)
+			foreach (string field in new[] { "uiShop", "uiClassic", "uiStage", "uiItem" })
+				if (Math.Abs(((RectTransform)typeof(MainScene).GetField(field).GetValue(MainScene.Instance)).anchoredPosition.x) < 1)
+					sb.AppendLine("panel: " + field);
 		List<DGPopup> popups = OpenPopups();
 		popups.Reverse();
 		if (popups.Count > 0)

@@ -166,7 +166,7 @@ public static class Scenes
 
 		SettingPopup setting = Popup<SettingPopup>("SettingPopup");
 		setting.anim = setting.gameObject.AddComponent<Animator>();
-		setting.anim.events["Popup-Setting Close"] = new KeyValuePair<string, float>("Close", 0.25f);
+		setting.anim.events["Popup-Setting Close"] = new AnimationEvent { functionName = "Close", time = 0.25f };
 		setting.slBGM = Add<Slider>(setting.transform, "slBGM");
 		setting.slSFX = Add<Slider>(setting.transform, "slSFX");
 		setting.slBGM.maxValue = setting.slSFX.maxValue = 100;
@@ -235,6 +235,8 @@ public static class Scenes
 		MainScene main = Root<MainScene>("MainScene");
 		Transform t = main.transform;
 		main.animMain = main.gameObject.AddComponent<Animator>();
+		main.gameObject.AddComponent<SFXAnimatorPlayer>();
+		main.animMain.events["Select - Gift"] = new AnimationEvent { functionName = "PlaySound", stringParameter = "CHEST" };
 		main.adsPivot = Rect(t, "adsPivot", 0, 0);
 		main.adsBackground = Rect(t, "adsBackground", 720, 0);
 		main.uiMain = Rect(t, "uiMain");
@@ -267,6 +269,10 @@ public static class Scenes
 		main.txtGemCount = Label(t, "txtGemCount", "0");
 		main.txtChestCount = Label(t, "txtChestCount");
 		main.chestFire = New("chestFire", t);
+		OffsetLoop fire = main.chestFire.AddComponent<OffsetLoop>();
+		fire.material = new Material { name = "chestFire" };
+		fire.frame = 4;
+		fire.duration = 0.4f;
 
 		foreach (UnityAction action in new UnityAction[] { main.OnClickTabShop, main.OnClickTabClassic, main.OnClickTabStage, main.OnClickTabItem,
 			main.OnClickTabGift, main.OnClickPlayClassic, main.OnClickPlayStage, main.OnClickPlayItem, main.OnClickSetting })

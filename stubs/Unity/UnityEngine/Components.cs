@@ -50,25 +50,34 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { Played.Add(clip.name); }
 	}
 
+	/// <summary>An animation event: the method that it calls at that time of its state, with its string argument if it has one.</summary>
+	public class AnimationEvent
+	{
+		public string functionName;
+		public float time;
+		public string stringParameter;
+	}
+
 	/// <summary>Records the state played; an event registered for a state calls that method on the object, as an animation event does.</summary>
 	public class Animator : Behaviour
 	{
 		public string state;
-		public Dictionary<string, KeyValuePair<string, float>> events = new Dictionary<string, KeyValuePair<string, float>>();
+		public Dictionary<string, AnimationEvent> events = new Dictionary<string, AnimationEvent>();
 
 		public void Play(string stateName)
 		{
 			state = stateName;
-			KeyValuePair<string, float> e;
+			AnimationEvent e;
 			if (events.TryGetValue(stateName, out e))
-				Host.StartCoroutine(this, FireEvent(e.Key, e.Value));
+				Host.StartCoroutine(this, FireEvent(e));
 		}
 
-		IEnumerator FireEvent(string method, float time)
+		IEnumerator FireEvent(AnimationEvent e)
 		{
-			yield return new WaitForSeconds(time);
+			yield return new WaitForSeconds(e.time);
+			object[] args = e.stringParameter == null ? new object[0] : new object[] { e.stringParameter };
 			foreach (MonoBehaviour b in gameObject.components.OfType<MonoBehaviour>().ToList())
-				Host.Call(b, method);
+				Host.Call(b, e.functionName, args);
 		}
 	}
 
