@@ -92,10 +92,11 @@ public static class Commands
 		foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
 			if (text.text != "" && text.name != "Text - Level" && text.GetComponentInParentBlock() == null)
 				sb.AppendLine(text.name + ": " + text.text);
-		if (MainScene.Instance != null)
-			foreach (string field in new[] { "uiShop", "uiClassic", "uiStage", "uiItem" })
-				if (Math.Abs(((RectTransform)typeof(MainScene).GetField(field).GetValue(MainScene.Instance)).anchoredPosition.x) < 1)
-					sb.AppendLine("panel: " + field);
+		MainScene main = MainScene.Instance;
+		if (main != null)
+			foreach (RectTransform panel in new[] { main.uiShop, main.uiClassic, main.uiStage, main.uiItem })
+				if (Math.Abs(panel.anchoredPosition.x) < 1)
+					sb.AppendLine("panel: " + panel.name);
 		List<DGPopup> popups = OpenPopups();
 		popups.Reverse();
 		if (popups.Count > 0)
