@@ -571,7 +571,7 @@ public class GameManager : MonoBehaviour
             for (int j = 0; j < blocks[i].Count; j++)
             {
                 Block block = blocks[i][j];
-                if (!block.isGrouped)
+                if (!block.isGrouped && block.itemType == ItemType.None)
                 {
                     List<Block> aroundBlocks = new List<Block>();
                     GetAroundBlocks(block, aroundBlocks);
@@ -974,13 +974,14 @@ public class GameManager : MonoBehaviour
                     for (int i = 0; i < listAroundItems.Count; i++)
                     {
                         // Only one neighbouring item of each type joins the combo. Its
-                        // CombinedItem call is made once per type.
+                        // CombinedItem call is made once per type; the others stay on the board.
                         if (!checkedItemTypes.Contains(listAroundItems[i].itemType))
                         {
                             checkedItemTypes.Add(listAroundItems[i].itemType);
                             listAroundItems[i].CombinedItem(block);
                         }
                     }
+                    listAroundItems.RemoveAll(k => k.isActive);
 
                     // The combo is decided by the tapped item's type and the set of neighbouring
                     // types, with ColorBomb checked first. A tapped item with no matching
@@ -1825,10 +1826,11 @@ public class GameManager : MonoBehaviour
             objBrushSelect.SetActive(false);
 
             // The open brush picker is closed along with the deselect, so its callbacks cannot
-            // apply a colour after the item was dropped.
+            // apply a colour after the item was dropped, and the board takes taps again.
             if (brushPicker != null)
             {
                 brushPicker.Close();
+                isTouchable = true;
             }
         }
     }

@@ -199,6 +199,8 @@ public class MainScene : MonoBehaviour {
 			ChestPopup chestPopup = DGPopup.Create<ChestPopup> (DGSingleton<PrefabPool>.Instance.PREFAB_POPUP_CHEST, uiPopup);
 			chestPopup.onClose = (int gemCount) => {
 				txtChestCount.text = string.Format("{0}/10", DGSingleton<GameData>.Instance.user.ChestCount);
+				if (DGSingleton<GameData>.Instance.user.ChestCount < 10)
+					chestFire.SetActive (false);
 				// The gem count animates over one second, from the old total (current GemCount
 				// minus the gems just won) up to the new total.
 				DGSingleton<DGAnimation>.Instance.AnimateNumberUGUI(txtGemCount, DGSingleton<GameData>.Instance.user.GemCount - gemCount, DGSingleton<GameData>.Instance.user.GemCount, 1.0f, 0f, "N0");
@@ -325,9 +327,9 @@ public class MainScene : MonoBehaviour {
 			DGSingleton<DGWWW>.Instance.PreloadTexture (DGSingleton<ConfigManager>.Instance.CROSS_ICON_URL, (bool isIconOk) => {
 				if (isIconOk) {
 					DGSingleton<DGWWW>.Instance.PreloadTexture (DGSingleton<ConfigManager>.Instance.CROSS_BANNER_URL, (bool isBannerOk) => {
-						// The player may have left this scene while the textures downloaded. In
-						// that case no popup is created.
-						if (MainScene.Instance != null) {
+						// The player may have left this scene while the textures downloaded, or the
+						// banner may have failed. In either case no popup is created.
+						if (isBannerOk && MainScene.Instance != null) {
 							DGPopup.Create<CrossAdsPopup> (DGSingleton<PrefabPool>.Instance.PREFAB_POPUP_CROSS_ADS, uiPopup);
 							DGSingleton<GameData>.Instance.isShownCross = true;
 						}

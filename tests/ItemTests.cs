@@ -77,10 +77,16 @@ public class ItemTests : GameTest
 	}
 
 	// Item mode: a group of 5 turns the tapped block into a rocket, scores the other 4, and the rocket clears its line.
+	// An item links no group: blocks of its colour on either side of it stay when tapped.
 	[Fact]
 	public void GroupOfFiveMakesRocketThatClearsItsLine()
 	{
 		Play(GameMode.Item);
+		Commands.BlockAt(1, 0).SetItem(ItemType.Bomb);
+		Arrange(Runs.Take(9).Append("2224445522").ToArray());
+		Tap(Commands.BlockAt(0, 0));
+		Host.Run(1);
+		Assert.Equal(0, GameData.Instance.score);
 		Arrange(Runs);
 		Block rocket = Commands.BlockAt(2, 3);
 		List<Block> group = Enumerable.Range(0, 5).Select(c => Commands.BlockAt(c, 3)).ToList();
@@ -120,14 +126,17 @@ public class ItemTests : GameTest
 		Clears(tapped[0], k => k.colorIndex == 0);
 	}
 
-	// Combos: two bombs clear 5x5, two rockets a row and a column, bomb and rocket three rows and three columns.
+	// Combos: two bombs clear 5x5, two rockets a row and a column (a second linked rocket of one type stays and moves with its column), bomb and rocket three rows and three columns.
 	[Fact]
 	public void RocketAndBombCombosClearTheirAreas()
 	{
 		Play(GameMode.Item);
 		Arrange(Runs);
 		Combo(5, 4, ItemType.Bomb, 6, 4, ItemType.Bomb, Near(Commands.BlockAt(5, 4), 2));
+		Block extra = Commands.BlockAt(9, 9);
+		extra.SetItem(ItemType.RocketV);
 		Combo(8, 8, ItemType.RocketH, 8, 9, ItemType.RocketV, k => k.indexX == 8 || k.indexY == 8);
+		Assert.Same(extra, Commands.BlockAt(8, 8));
 		Combo(1, 1, ItemType.Bomb, 2, 1, ItemType.RocketH, k => Math.Abs(k.indexX - 1) <= 1 || Math.Abs(k.indexY - 1) <= 1);
 	}
 
@@ -148,7 +157,7 @@ public class ItemTests : GameTest
 		Assert.DoesNotContain(all, b => b.isActive);
 	}
 
-	// Boosters: at 0 BundleShop opens, else the item fires on the tapped block and the count drops; the brush recolours, Back cancels.
+	// Boosters: at 0 BundleShop opens, else the item fires on the tapped block and the count drops; the brush recolours, Back or the brush button cancels.
 	[Fact]
 	public void BoosterFiresOnTappedBlockAndBrushRecolours()
 	{
@@ -175,6 +184,9 @@ public class ItemTests : GameTest
 		Assert.False(gm.objBrushSelect.activeSelf);
 		Assert.Equal(colour, b0.colorIndex);
 		Assert.Equal(2, GameData.Instance.user.BrushCount);
+		Assert.True(Commands.Click("OnClickItemBrush"));
+		Tap(b0);
+		Assert.True(Commands.Click("OnClickItemBrush"));
 		Assert.True(Commands.Click("OnClickItemBrush"));
 		Tap(b0);
 		Assert.True(Commands.Click("OnClickColor", ((colour + 1) % 5).ToString()));
