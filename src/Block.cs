@@ -56,10 +56,10 @@ public class Block : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 			// its sprite hidden by SetItem.
 			imgBlock.sprite = DGSingleton<SpritePool>.Instance.spBlocks[colorIndex];
 		}
-		ParticleSystemRenderer component = this.particleDestroy.GetComponent<ParticleSystemRenderer>();
-		if (component != null)
+		ParticleSystemRenderer particleRenderer = this.particleDestroy.GetComponent<ParticleSystemRenderer>();
+		if (particleRenderer != null)
 		{
-			component.material = DGSingleton<SpritePool>.Instance.matBlockDestroys[colorIndex];
+			particleRenderer.material = DGSingleton<SpritePool>.Instance.matBlockDestroys[colorIndex];
 		}
 	}
 
@@ -193,15 +193,15 @@ public class Block : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 	public void AnimateHit()
 	{
 		this.anim.Play("Block Shake Hit");
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(DGSingleton<PrefabPool>.Instance.PREFAB_LASER_HIT, base.transform);
-		gameObject.transform.localPosition = Vector3.zero;
+		GameObject objHit = UnityEngine.Object.Instantiate<GameObject>(DGSingleton<PrefabPool>.Instance.PREFAB_LASER_HIT, base.transform);
+		objHit.transform.localPosition = Vector3.zero;
 	}
 
 	public void AnimateHitRocket()
 	{
 		this.anim.Play("Block Shake Hit");
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(DGSingleton<PrefabPool>.Instance.PREFAB_LASER_HIT_ITEM, base.transform);
-		gameObject.transform.localPosition = Vector3.zero;
+		GameObject objHit = UnityEngine.Object.Instantiate<GameObject>(DGSingleton<PrefabPool>.Instance.PREFAB_LASER_HIT_ITEM, base.transform);
+		objHit.transform.localPosition = Vector3.zero;
 	}
 
 	public void AnimateStop()

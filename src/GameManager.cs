@@ -166,10 +166,9 @@ public class GameManager : MonoBehaviour
                 int blockColor = 0;
                 if (DGSingleton<GameData>.Instance.gameMode == GameMode.Stage)
                 {
-                    // Stage data is a flat row-major array 10 cells wide, so cell (x, y) sits at y
-                    // * 10 + x. This assumes BOARD_SIZE_X is 10; a wider board would read the
-                    // wrong cells.
-                    blockColor = DGSingleton<GameData>.Instance.stageData.Blocks[y * 10 + x];
+                    // Stage data is a flat row-major array BOARD_SIZE_X cells wide, so cell (x, y)
+                    // sits at y * BOARD_SIZE_X + x.
+                    blockColor = DGSingleton<GameData>.Instance.stageData.Blocks[y * Define.BOARD_SIZE_X + x];
                 }
                 else
                 {
@@ -287,7 +286,7 @@ public class GameManager : MonoBehaviour
                     {
                         txtBonus.transform.DOScale(0.3f, 0.7f).SetEase(Ease.InBack);
 
-                        void localFunc()
+                        void AddBonusAndJudge()
                         {
                             DGSingleton<DGAnimation>.Instance.AnimateNumberUGUI(txtScore, DGSingleton<GameData>.Instance.score, DGSingleton<GameData>.Instance.score + bonus, 0.5f, 0, "N0");
                             DGSingleton<GameData>.Instance.score += bonus;
@@ -305,7 +304,7 @@ public class GameManager : MonoBehaviour
                             txtRemain.gameObject.SetActive(false);
                         }
 
-                        txtBonus.transform.DOMoveY(objScore.transform.position.y, 0.7f).SetEase(Ease.InBack).OnComplete(() => localFunc());
+                        txtBonus.transform.DOMoveY(objScore.transform.position.y, 0.7f).SetEase(Ease.InBack).OnComplete(() => AddBonusAndJudge());
                     }
                     else
                     {
@@ -324,7 +323,7 @@ public class GameManager : MonoBehaviour
                             }
                         }
 
-                        void localFunc()
+                        void JudgeScore()
                         {
                             if (DGSingleton<GameData>.Instance.score >= DGSingleton<GameData>.Instance.targetScore)
                             {
@@ -336,7 +335,7 @@ public class GameManager : MonoBehaviour
                             }
                         }
 
-                        DOVirtual.DelayedCall(1f, () => localFunc(), true);
+                        DOVirtual.DelayedCall(1f, () => JudgeScore(), true);
                     }
                     return;
                 }
@@ -381,7 +380,7 @@ public class GameManager : MonoBehaviour
                 DGSingleton<GameData>.Instance.stage < Define.STAGE_MAX)
             {
                 DGSingleton<GameData>.Instance.user.Stage += 1;
-                DGSingleton<GameCenterManager>.Instance.ReportLevelAchievement((DGSingleton<GameData>.Instance.stage));
+                DGSingleton<GameCenterManager>.Instance.ReportLevelAchievement(DGSingleton<GameData>.Instance.stage);
                 DGSingleton<GameData>.Instance.user.ChestCount += 1;
             }
 
@@ -1117,10 +1116,10 @@ public class GameManager : MonoBehaviour
             {
                 maxElapsedSec = 1;
 
-                int x2 = block.indexX;
-                for (int y = 0; y < blocks[x2].Count; y++)
+                int column = block.indexX;
+                for (int y = 0; y < blocks[column].Count; y++)
                 {
-                    Block t = blocks[x2][y];
+                    Block t = blocks[column][y];
                     if (!itemList.Contains(t) && t.isActive)
                     {
                         itemList.Add(t);
@@ -1178,31 +1177,31 @@ public class GameManager : MonoBehaviour
                     }
                 }
 
-                int x2 = block.indexX;
-                for (int y = 0; y < blocks[x2].Count; y++)
+                int column = block.indexX;
+                for (int y = 0; y < blocks[column].Count; y++)
                 {
-                    Block t2 = blocks[x2][y];
-                    if (!itemList.Contains(t2) && t2.isActive)
+                    Block t = blocks[column][y];
+                    if (!itemList.Contains(t) && t.isActive)
                     {
-                        itemList.Add(t2);
-                        var elapsedSec = Vector2.Distance(block.transform.localPosition, t2.transform.localPosition) * 0.001f + 0.4f;
-                        if (t2.itemType == ItemType.None || t2 == block)
+                        itemList.Add(t);
+                        var elapsedSec = Vector2.Distance(block.transform.localPosition, t.transform.localPosition) * 0.001f + 0.4f;
+                        if (t.itemType == ItemType.None || t == block)
                         {
-                            t2.Matched(elapsedSec, 0);
+                            t.Matched(elapsedSec, 0);
                         }
                         else
                         {
-                            delayedList.Add(t2);
+                            delayedList.Add(t);
                             doNotSort = true;
                         }
                     }
                 }
 
-                for (int x3 = 0; x3 < delayedList.Count; x3++)
+                for (int x = 0; x < delayedList.Count; x++)
                 {
-                    Block t = delayedList[x3];
+                    Block t = delayedList[x];
                     var elapsedSec = Vector2.Distance(block.transform.localPosition, t.transform.localPosition) * 0.001f + 0.4f;
-                    PerformItem(t, t.itemType, new List<Block>(), elapsedSec, x3 != delayedList.Count - 1);
+                    PerformItem(t, t.itemType, new List<Block>(), elapsedSec, x != delayedList.Count - 1);
                 }
 
                 block.HideItem(0);
@@ -1289,7 +1288,7 @@ public class GameManager : MonoBehaviour
             {
                 maxElapsedSec = 1.0f;
 
-                float delayIndex = 0.6f;
+                float baseDelay = 0.6f;
                 for (int x = block.indexX - 1; x <= block.indexX + 1; x++)
                 {
                     if (x >= 0 && x < blocks.Count)
@@ -1304,7 +1303,7 @@ public class GameManager : MonoBehaviour
                                     itemList.Add(t);
                                     if (t.itemType == ItemType.None || t.isItemPerform || t == block)
                                     {
-                                        t.Matched(delayIndex, 0);
+                                        t.Matched(baseDelay, 0);
                                     }
                                     else
                                     {
@@ -1320,7 +1319,7 @@ public class GameManager : MonoBehaviour
                 for (int x = 0; x < delayedList.Count; x++)
                 {
                     Block t = delayedList[x];
-                    PerformItem(t, t.itemType, new List<Block>(), delayIndex, x != delayedList.Count - 1);
+                    PerformItem(t, t.itemType, new List<Block>(), baseDelay, x != delayedList.Count - 1);
                 }
 
                 block.HideItem(0);
@@ -1334,7 +1333,7 @@ public class GameManager : MonoBehaviour
             {
                 maxElapsedSec = 1.5f;
 
-                float delayIndex = 0.6f;
+                float baseDelay = 0.6f;
                 // A super bomb clears a 5x5 square, against the 3x3 of a normal bomb, all at the
                 // same 0.6 s delay.
                 for (int x = block.indexX - 2; x <= block.indexX + 2; x++)
@@ -1351,7 +1350,7 @@ public class GameManager : MonoBehaviour
                                     itemList.Add(t);
                                     if (t.itemType == ItemType.None || t == block)
                                     {
-                                        t.Matched(delayIndex, 0);
+                                        t.Matched(baseDelay, 0);
                                     }
                                     else
                                     {
@@ -1367,7 +1366,7 @@ public class GameManager : MonoBehaviour
                 for (int x = 0; x < delayedList.Count; x++)
                 {
                     Block t = delayedList[x];
-                    PerformItem(t, t.itemType, new List<Block>(), delayIndex, x != delayedList.Count - 1);
+                    PerformItem(t, t.itemType, new List<Block>(), baseDelay, x != delayedList.Count - 1);
                 }
 
                 block.HideItem(0);
@@ -1379,7 +1378,7 @@ public class GameManager : MonoBehaviour
             }
             else if (itemType == ItemType.ColorBomb)
             {
-                float delayIndex = 1.0f;
+                float baseDelay = 1.0f;
                 for (int x = 0; x < blocks.Count; x++)
                 {
                     for (int y = 0; y < blocks[x].Count; y++)
@@ -1403,7 +1402,7 @@ public class GameManager : MonoBehaviour
                 {
                     if (itemList[x].itemType == ItemType.None || itemList[x].isItemPerform || itemList[x] == block)
                     {
-                        itemList[x].Matched(delayIndex + 0.05f * x + 0.5f, 0);
+                        itemList[x].Matched(baseDelay + 0.05f * x + 0.5f, 0);
                     }
                     else
                     {
@@ -1433,7 +1432,7 @@ public class GameManager : MonoBehaviour
                     Block t = delayedList[x];
                     // Chained items fire only after every beam has landed, at 1.0 + 0.05 per
                     // target.
-                    PerformItem(t, t.itemType, new List<Block>(), delayIndex + 0.05f * itemList.Count, x != delayedList.Count - 1);
+                    PerformItem(t, t.itemType, new List<Block>(), baseDelay + 0.05f * itemList.Count, x != delayedList.Count - 1);
                 }
 
                 block.HideItem(0);
@@ -1445,10 +1444,10 @@ public class GameManager : MonoBehaviour
                 Animator animBomb = objBomb.GetComponent<Animator>();
                 if (animBomb != null)
                 {
-                    DOVirtual.DelayedCall(delayIndex + 0.05f * itemList.Count, () => animBomb.Play("Item - MirrorBall Act 3"), true);
+                    DOVirtual.DelayedCall(baseDelay + 0.05f * itemList.Count, () => animBomb.Play("Item - MirrorBall Act 3"), true);
                 }
 
-                maxElapsedSec = delayIndex + 0.05f * itemList.Count + 0.5f;
+                maxElapsedSec = baseDelay + 0.05f * itemList.Count + 0.5f;
                 DGSingleton<SFXManager>.Instance.PlayEffect("HolyLight_1", 0);
             }
             else if (itemType == ItemType.ColorBombRocket)
@@ -1496,13 +1495,12 @@ public class GameManager : MonoBehaviour
                     if (rocket != null)
                     {
                         // The beam lands on the block that it turns into a rocket.
-                        Block hitBlock = rocket;
                         Vector3 targetPos = rocket.transform.localPosition;
                         DOVirtual.DelayedCall(0.25f + 0.05f * i, () =>
                         {
                             GameObject objBeam = Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_TRAIL_BEAM, board);
                             objBeam.transform.localPosition = block.transform.localPosition;
-                            objBeam.transform.DOLocalMove(targetPos, 0.3f).OnComplete(() => hitBlock.AnimateHitRocket());
+                            objBeam.transform.DOLocalMove(targetPos, 0.3f).OnComplete(() => rocket.AnimateHitRocket());
                             DOVirtual.DelayedCall(0.5f, () =>
                             {
                                 if (UnityEngine.Random.Range(0, 2) == 0)
@@ -1564,7 +1562,7 @@ public class GameManager : MonoBehaviour
                     }
                 }
 
-                List<Block> rockets = new List<Block>();
+                List<Block> bombs = new List<Block>();
                 for (int x = 0; x < blocks.Count; x++)
                 {
                     for (int y = 0; y < blocks[x].Count; y++)
@@ -1576,31 +1574,30 @@ public class GameManager : MonoBehaviour
                             {
                                 itemList.Add(t);
 
-                                rockets.Add(t);
+                                bombs.Add(t);
                             }
                         }
                     }
                 }
 
-                DGMisc.Shuffle(rockets);
+                DGMisc.Shuffle(bombs);
 
-                for (int i = 0; i < rockets.Count; i++)
+                for (int i = 0; i < bombs.Count; i++)
                 {
-                    Block rocket = rockets[i];
-                    if (rocket != null)
+                    Block bomb = bombs[i];
+                    if (bomb != null)
                     {
-                        Block hitBlock = rocket;
-                        Vector3 targetPos = rocket.transform.localPosition;
+                        Vector3 targetPos = bomb.transform.localPosition;
                         DOVirtual.DelayedCall(0.25f + 0.05f * i, () =>
                         {
                             GameObject objBeam = Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_TRAIL_BEAM, board);
                             objBeam.transform.localPosition = block.transform.localPosition;
-                            objBeam.transform.DOLocalMove(targetPos, 0.3f).OnComplete(() => hitBlock.AnimateHitRocket());
+                            objBeam.transform.DOLocalMove(targetPos, 0.3f).OnComplete(() => bomb.AnimateHitRocket());
                             DOVirtual.DelayedCall(0.5f, () =>
                             {
-                                rocket.SetItem(ItemType.Bomb);
-                                PerformItem(rocket, rocket.itemType, new List<Block>(), 0.05f * rockets.Count + 0.5f, true);
-                                rocket.isItemPerform = true;
+                                bomb.SetItem(ItemType.Bomb);
+                                PerformItem(bomb, bomb.itemType, new List<Block>(), 0.05f * bombs.Count + 0.5f, true);
+                                bomb.isItemPerform = true;
                             }, true);
 
                             DGSingleton<SFXManager>.Instance.PlayEffect("FireWork", 0);
