@@ -367,9 +367,7 @@ public class AdsManager : DGSingleton<AdsManager>
 
     public bool IsRewardVideoLoaded()
     {
-        bool isLoaded = RewardBasedVideoAd.Instance.IsLoaded();
-
-        return isLoaded;
+        return RewardBasedVideoAd.Instance.IsLoaded();
     }
 
     private void RewardVideo_OnAdFailedToLoad(System.Object sender, AdFailedToLoadEventArgs e)

@@ -53,19 +53,19 @@ public class DGAnalytics : DGSingleton<DGAnalytics>
         {
             if (!string.IsNullOrEmpty(response))
             {
-                JSONObject json1 = new JSONObject(response);
-                if (json1 != null)
+                JSONObject reply = new JSONObject(response);
+                if (reply != null)
                 {
                     // Only status 0 counts as success. Any other reply leaves the stored id
                     // unchanged.
-                    if (json1.HasField("result_packet") && json1["result_packet"]["status"].n == 0)
+                    if (reply.HasField("result_packet") && reply["result_packet"]["status"].n == 0)
                     {
-                        if (json1.HasField("userId"))
+                        if (reply.HasField("userId"))
                         {
                             // The cast truncates the number toward zero. Saving it lets the next
                             // launch start with this id, and Crashlytics reports are tagged with
                             // it from now on.
-                            userId = (int)json1["userId"].n;
+                            userId = (int)reply["userId"].n;
                             PlayerPrefs.SetInt(Define.KEY_USER_ID, userId);
 
                             Fabric.Crashlytics.Crashlytics.SetUserIdentifier(userId.ToString());
@@ -100,10 +100,10 @@ public class DGAnalytics : DGSingleton<DGAnalytics>
             {
                 if (!string.IsNullOrEmpty(response))
                 {
-                    JSONObject json1 = new JSONObject(response);
-                    if (json1 != null)
+                    JSONObject reply = new JSONObject(response);
+                    if (reply != null)
                     {
-                        if (json1.HasField("result_packet") && json1["result_packet"]["status"].n == 0)
+                        if (reply.HasField("result_packet") && reply["result_packet"]["status"].n == 0)
                         {
                         }
                     }
@@ -139,10 +139,10 @@ public class DGAnalytics : DGSingleton<DGAnalytics>
             {
                 if (!string.IsNullOrEmpty(response))
                 {
-                    JSONObject json1 = new JSONObject(response);
-                    if (json1 != null)
+                    JSONObject reply = new JSONObject(response);
+                    if (reply != null)
                     {
-                        if (json1.HasField("result_packet") && json1["result_packet"]["status"].n == 0)
+                        if (reply.HasField("result_packet") && reply["result_packet"]["status"].n == 0)
                         {
                         }
                     }
@@ -191,31 +191,31 @@ public class DGAnalytics : DGSingleton<DGAnalytics>
             {
                 if (!string.IsNullOrEmpty(response))
                 {
-                    JSONObject json1 = new JSONObject(response);
-                    if (json1 != null)
+                    JSONObject reply = new JSONObject(response);
+                    if (reply != null)
                     {
-                        if (json1.HasField("result_packet") && json1["result_packet"]["status"].n == 0)
+                        if (reply.HasField("result_packet") && reply["result_packet"]["status"].n == 0)
                         {
                             RankModel myRank = null;
                             List<RankModel> rankList = new List<RankModel>();
                             int leaderboardMax = 0;
 
                             #region my_rank;
-                            if (json1.HasField("my_rank"))
+                            if (reply.HasField("my_rank"))
                             {
-                                JSONObject obj_my_rank = json1["my_rank"];
+                                JSONObject obj_my_rank = reply["my_rank"];
 
                                 myRank = JsonUtility.FromJson<RankModel>(obj_my_rank.ToString());
                             }
                             #endregion my_rank;
 
                             #region leaderboard;
-                            if (json1.HasField("leaderboard") && json1["leaderboard"].IsArray)
+                            if (reply.HasField("leaderboard") && reply["leaderboard"].IsArray)
                             {
-                                for (int i = 0; i < json1["leaderboard"].Count; i++)
+                                for (int i = 0; i < reply["leaderboard"].Count; i++)
                                 {
-                                    JSONObject json2 = json1["leaderboard"][i];
-                                    RankModel rank = JsonUtility.FromJson<RankModel>(json2.ToString());
+                                    JSONObject entry = reply["leaderboard"][i];
+                                    RankModel rank = JsonUtility.FromJson<RankModel>(entry.ToString());
                                     // Entries that deserialize to null are skipped, so list
                                     // positions need not match the server's order.
                                     if (rank != null)
@@ -227,9 +227,9 @@ public class DGAnalytics : DGSingleton<DGAnalytics>
                             #endregion leaderboard;
 
                             #region leaderboardMax;
-                            if (json1.HasField("leaderboardMax") && json1["leaderboardMax"].IsNumber)
+                            if (reply.HasField("leaderboardMax") && reply["leaderboardMax"].IsNumber)
                             {
-                                leaderboardMax = (int)json1["leaderboardMax"].n;
+                                leaderboardMax = (int)reply["leaderboardMax"].n;
                             }
                             #endregion leaderboardMax;
 

@@ -61,8 +61,7 @@ public class Indicator : DGSingleton<Indicator>
         cgFade.gameObject.SetActive(true);
         cgFade.alpha = 0;
 
-        var t = cgFade.DOFade(1, 0.5f);
-        yield return t.WaitForCompletion();
+        yield return cgFade.DOFade(1, 0.5f).WaitForCompletion();
         
         SceneManager.LoadScene(sceneName);
         cgFade.DOFade(0, 0.5f).OnComplete(() =>

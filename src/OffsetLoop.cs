@@ -21,7 +21,7 @@ public class OffsetLoop : MonoBehaviour {
 		_currentFrame++;
 		if (_currentFrame == frame)
 			_currentFrame = 0;
-		material.mainTextureOffset = new Vector2 (0, (float)_currentFrame / (float)frame);
+		material.mainTextureOffset = new Vector2 (0, (float)_currentFrame / frame);
 		StartCoroutine (coAnimate ());
 	}
 }
