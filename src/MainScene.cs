@@ -289,6 +289,7 @@ public class MainScene : MonoBehaviour {
 
 	public void OnClickPlayStage () {
 		DGSingleton<GameData>.Instance.gameMode = GameMode.Stage;
+		DGSingleton<GameData>.Instance.stage = DGSingleton<GameData>.Instance.user.Stage;
 		DGSingleton<Indicator>.Instance.FadeScene (Define.SCENE_GAME);
 	}
 

@@ -88,7 +88,7 @@ public class ModeTests : GameTest
 		Assert.Same(fallen, Commands.BlockAt(0, 0));
 	}
 
-	// Level 1 loads stage_1.json, Replay rebuilds it, and clearing it raises the stage and chests and shows ClearPopup.
+	// Level 1 loads stage_1.json, Replay rebuilds it, and clearing it raises the stage and chests and shows ClearPopup; Play then opens the reached stage.
 	[Fact]
 	public void StageOneClearsRaisesProgressAndReplayRebuilds()
 	{
@@ -105,6 +105,12 @@ public class ModeTests : GameTest
 		Assert.IsType<ClearPopup>(Commands.OpenPopups().Single());
 		Assert.Equal(2, GameData.Instance.user.Stage);
 		Assert.Equal(1, GameData.Instance.user.ChestCount);
+		PlayerPrefs.SetInt(Define.STAGE, 3);
+		Boot();
+		Assert.True(Commands.Click("OnClickPlayStage"));
+		Host.Run(2);
+		Assert.Contains("txtLevel: Stage 3", Commands.Screen());
+		Assert.Equal(JsonUtility.FromJson<Stage>(Resources.Load<TextAsset>("Stages/stage_3").text).Blocks, Cells());
 	}
 
 	// A locked level ignores a press; a stage left with blocks and no group fails without progress.
